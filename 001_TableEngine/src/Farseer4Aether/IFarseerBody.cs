@@ -3,7 +3,6 @@ using tainicom.Aether.Elementary;
 using tainicom.Aether.Elementary.Leptons;
 using tainicom.Aether.Elementary.Serialization;
 using FarseerPhysics.Dynamics;
-using FarseerPhysics.Dynamics.Joints;
 
 namespace Farseer4Aether
 {

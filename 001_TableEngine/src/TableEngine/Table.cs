@@ -18,8 +18,6 @@ using TableEngine.Managers;
 using tainicom.Aether.Core;
 using System.Security.Cryptography;
 using tainicom.Aether.Elementary.Serialization;
-using tainicom.Aether.Core.Photons;
-using tainicom.Aether.Elementary.FM.Photons;
 using TableEngine.StageLibrary;
 using tainicom.Aether.MonoGame;
 using tainicom.Aether.Elementary.Gluon;
@@ -63,6 +61,10 @@ namespace TableEngine
             FarseerPlaneMgr = new Farseer4Aether.FarseerPlaneManager(); 
             Managers.Add(FarseerPlaneMgr);
             FarseerPlaneMgr.Initialize(this);
+
+            ActivatableMgr = new ActivatableManager();
+            Managers.Add(ActivatableMgr);
+            ActivatableMgr.Initialize(this);
         }
 
         [Obsolete("This should be replaced by Tick(...)")]
