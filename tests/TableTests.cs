@@ -17,6 +17,9 @@ using tainicom.Aether.MonoGame;
 using tainicom.PageManager;
 using Xunit;
 
+// The stage page and these tests share Camera.Current and ScreenInfo.Current.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
     public class Behavior : BehaviorBase

@@ -7,15 +7,10 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using System;
 using System.IO;
-using tainicom.Aether.Core.Pipeline.Processors;
 using tainicom.Aether.Elementary.Cameras;
 using tainicom.Aether.Elementary.Photons;
 using tainicom.Aether.Engine;
-using tainicom.Aether.Int.Core.Pipeline;
 using tainicom.Aether.MonoGame;
-using tainicom.Aether.MonoGame.MonoGameUI;
-using tainicom.Aether.MonoGame.MonoGameUI.Elements;
-using tainicom.Aether.Physics2D.Math;
 using TableEngine;
 
 namespace GGJ16.Pages.Menus

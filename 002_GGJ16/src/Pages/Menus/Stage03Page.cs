@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using tainicom.Aether.Elementary.Cameras;
 using tainicom.Aether.Engine;
-using tainicom.Aether.Int.Core.Pipeline;
 using tainicom.Aether.MonoGame;
 using tainicom.PageManager;
 using tainicom.PageManager.Enums;

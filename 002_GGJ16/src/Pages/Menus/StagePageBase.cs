@@ -10,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using tainicom.Aether.Elementary.Cameras;
 using tainicom.Aether.Engine;
-using tainicom.Aether.Int.Core.Pipeline;
 using tainicom.PageManager;
 using tainicom.PageManager.Enums;
 using tainicom.PageManager.Events;

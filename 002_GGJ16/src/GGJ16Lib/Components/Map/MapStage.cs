@@ -1,0 +1,6 @@
+namespace GGJ16Lib.Components.Map
+{
+    public class MapStage
+    {
+    }
+}
