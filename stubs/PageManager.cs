@@ -105,7 +105,7 @@ namespace tainicom.PageManager
 
         /// <summary>
         /// A mouse makes no touch gestures under DesktopGL, so a move with the left button held
-        /// is added as a HorizontalDrag whose Delta is the mouse's movement.
+        /// is added as a FreeDrag whose Delta is the mouse's movement.
         /// </summary>
         public override void Update(GameTime gameTime)
         {
@@ -115,7 +115,7 @@ namespace tainicom.PageManager
                 gestures.Add(TouchPanel.ReadGesture());
             var delta = (input.MouseState.Position - input.PrevMouseState.Position).ToVector2();
             if (input.MouseState.LeftButton == ButtonState.Pressed && input.PrevMouseState.LeftButton == ButtonState.Pressed && delta != Vector2.Zero)
-                gestures.Add(new GestureSample(GestureType.HorizontalDrag, gameTime.TotalGameTime, input.MouseState.Position.ToVector2(), Vector2.Zero, delta, Vector2.Zero));
+                gestures.Add(new GestureSample(GestureType.FreeDrag, gameTime.TotalGameTime, input.MouseState.Position.ToVector2(), Vector2.Zero, delta, Vector2.Zero));
 
             foreach (var page in Pages.ToArray())
             {

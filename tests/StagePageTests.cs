@@ -195,18 +195,23 @@ namespace Tests
             Assert.Equal(6, camera.Position.Y, 3);
             Assert.NotEqual(new Vector3(4, 6, 8), camera.Position);
 
+            float lowest = 1, highest = 0;
             foreach (var dy in new[] { 36, -36 })
                 for (int i = 0; i < 40; i++)
                 {
                     Mouse(new Point(300, 300), ButtonState.Pressed, Drag(0, dy));
-                    Assert.InRange(Vector3.Dot(camera.Forward, Vector3.Down), 0.3f, 0.95f);
+                    var down = Vector3.Dot(camera.Forward, Vector3.Down);
+                    lowest = Math.Min(lowest, down);
+                    highest = Math.Max(highest, down);
                 }
+            Assert.InRange(lowest, 0.3f, 0.45f);
+            Assert.InRange(highest, 0.85f, 0.95f);
             Assert.Equal(distance, camera.Position.Length(), 3);
         }
 
         static GestureSample Drag(float dx, float dy)
         {
-            return new GestureSample(GestureType.HorizontalDrag, TimeSpan.Zero, Vector2.Zero, Vector2.Zero, new Vector2(dx, dy), Vector2.Zero);
+            return new GestureSample(GestureType.FreeDrag, TimeSpan.Zero, Vector2.Zero, Vector2.Zero, new Vector2(dx, dy), Vector2.Zero);
         }
     }
 }

@@ -49,7 +49,7 @@ namespace Tests
         public float LinearDamping { get; set; }
         public Vector3 Position { get; set; }
         public Quaternion Rotation { get; set; }
-        public void InitializeBody(World world) { InitializedIn = world; }
+        public void InitializeBody(World world) { InitializedIn = world; world.AddBody(Body = new Body()); }
     }
 
     public class TableTests
@@ -90,6 +90,12 @@ namespace Tests
             Assert.Null(table["Bumper2"]);
             Assert.Same(table, behavior.Engine);
             AssertValues(behavior);
+
+            var plane = Assert.Single(LoadStage(Stage.Replace("</EatherEngine>",
+                "<Particle Type='Farseer4Aether.FarseerPlane' Name='Plane1'><Particle Type='Tests.Ball' Name='Ball1' /></Particle></EatherEngine>")).FarseerPlaneMgr.Root);
+            var ball = (Ball)Assert.Single(plane);
+            Assert.Same(plane.World, ball.InitializedIn);
+            Assert.Same(ball.Body, Assert.Single(plane.World.BodyList));
 
             Assert.Throws<InvalidDataException>(() => LoadStage(Stage.Replace("EatherEngine", "AetherEngine")));
         }

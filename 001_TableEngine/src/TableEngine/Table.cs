@@ -139,9 +139,14 @@ namespace TableEngine
 
             reader.TypeResolver = typeResolver;
 
-            reader.Read("EatherEngine", this);
-
-            reader.Close();
+            try
+            {
+                reader.Read("EatherEngine", this);
+            }
+            finally
+            {
+                reader.Close();
+            }
 
 
             s.Stop();
@@ -167,10 +172,11 @@ namespace TableEngine
                     IFarseerBody farseerBody = particle as IFarseerBody;
                     if (farseerBody != null)
                     {
-                        if (farseerBody.Body != null && fp.World.BodyList.Contains(farseerBody.Body))
+                        if (farseerBody.Body == null || !fp.World.BodyList.Contains(farseerBody.Body))
                         {
-                            fp.World.AddBody(farseerBody.Body);
                             farseerBody.InitializeBody(fp.World);
+                            if (!fp.World.BodyList.Contains(farseerBody.Body))
+                                fp.World.AddBody(farseerBody.Body);
                         }                        
                     }
                 }
@@ -190,9 +196,14 @@ namespace TableEngine
 			IAetherReader reader = new AetherBinaryReader(this, stream);
 			reader.TypeResolver = new DefaultTypeResolver();
 
-			reader.Read("EatherEngine", this);
-
-			reader.Close();
+			try
+			{
+				reader.Read("EatherEngine", this);
+			}
+			finally
+			{
+				reader.Close();
+			}
 
 			
 			s.Stop();

@@ -12,8 +12,8 @@ namespace TableEngine.Helpers
         public static byte[] ComputeHash(Stream inputStream)
         {
             byte[] outputData;
-            SHA256Managed sha256 = new SHA256Managed();
-            outputData = sha256.ComputeHash(inputStream);
+            using (SHA256Managed sha256 = new SHA256Managed())
+                outputData = sha256.ComputeHash(inputStream);
             // Rewinds so the caller can read the same stream again after hashing; this needs a
             // seekable stream.
             inputStream.Position = 0;
@@ -31,8 +31,8 @@ namespace TableEngine.Helpers
         private static byte[] ComputeHash(byte[] inputData)
         {
             byte[] outputData;
-            SHA256Managed sha256 = new SHA256Managed();
-            outputData = sha256.ComputeHash(inputData);
+            using (SHA256Managed sha256 = new SHA256Managed())
+                outputData = sha256.ComputeHash(inputData);
             return outputData;
         }
 

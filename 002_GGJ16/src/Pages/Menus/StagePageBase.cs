@@ -31,7 +31,7 @@ namespace GGJ16.Pages.Menus
         InputHandler _inputHandler;
         public StageContext StageContext { get { return _stageContext; } }
 
-        public override GestureType EnabledGestures => GestureType.Tap | GestureType.HorizontalDrag;
+        public override GestureType EnabledGestures => GestureType.Tap | GestureType.FreeDrag;
 
         public StagePageBase(PageManager pageManager)
             : base(pageManager)
@@ -303,7 +303,7 @@ namespace GGJ16.Pages.Menus
                     {
                         switch (gesture.GestureType)
                         {
-                            case GestureType.HorizontalDrag:
+                            case GestureType.FreeDrag:
                                 ICamera camera = stageContext.Camera;
                                 // Dragging across the whole screen width orbits the camera by Pi,
                                 // half a turn, around the vertical axis through the origin.
