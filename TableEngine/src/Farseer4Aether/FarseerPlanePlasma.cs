@@ -25,7 +25,7 @@ namespace Farseer4Aether
         public void Tick(Microsoft.Xna.Framework.GameTime gameTime)
         {
             _enabledParticles.Process();
-            foreach (IGluon particle in (List<IAether>)_enabledParticles)
+            foreach (IGluon particle in _enabledParticles)
             {
                 particle.Tick(gameTime);
             }

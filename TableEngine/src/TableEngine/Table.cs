@@ -167,7 +167,7 @@ namespace TableEngine
             // Bodies are set up only after every particle has been initialized.
             foreach (FarseerPlane fp in FarseerPlaneMgr.Root)
             {
-                foreach (IAether particle in (Collection<IAether>)fp)
+                foreach (IAether particle in fp)
                 {
                     IFarseerBody farseerBody = particle as IFarseerBody;
                     if (farseerBody != null)
@@ -221,7 +221,7 @@ namespace TableEngine
 
             foreach(FarseerPlane fp in FarseerPlaneMgr.Root)
             {
-                foreach (IAether particle in (Collection<IAether>)fp)
+                foreach (IAether particle in fp)
                 {
                     IFarseerBody farseerBody = particle as IFarseerBody;
                     if (farseerBody != null)

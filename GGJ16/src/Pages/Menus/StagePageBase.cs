@@ -368,7 +368,6 @@ namespace GGJ16.Pages.Menus
     
                 _msPos = new Vector2(input.MouseState.X, input.MouseState.Y);
                 var stageContext = _stagePageBase._stageContext;
-                var pageManager = _stagePageBase.pageManager;
                 var cpu = stageContext.Cpu;
                 if (input.PrevMouseState.LeftButton == ButtonState.Pressed && input.MouseState.LeftButton == ButtonState.Released)
                 {

@@ -21,11 +21,9 @@ namespace TableEngine.Helpers
         }
         public static byte[] ComputeHash(string inputString)
         {
-            byte[] outputData;
             // Strings are hashed as their UTF-8 bytes.
             byte[] inputData = Encoding.UTF8.GetBytes(inputString);
-            outputData = ComputeHash(inputData);
-            return outputData;
+            return ComputeHash(inputData);
         }
 
         private static byte[] ComputeHash(byte[] inputData)
