@@ -32,8 +32,8 @@ namespace GGJ16.CPU
                 _positionB = _positionA + _player.Facing * _distance;
             }
             base.Update(gameTime);
-            var gUpdate = (float)(elapsed.TotalSeconds / Duration.TotalSeconds);
-            _player.Position = Completed ? _positionB : Vector3.Lerp(_positionA, _positionB, gUpdate);
+            var progress = (float)(elapsed.TotalSeconds / Duration.TotalSeconds);
+            _player.Position = Completed ? _positionB : Vector3.Lerp(_positionA, _positionB, progress);
         }
     }
 }

@@ -57,8 +57,8 @@ namespace GGJ16.CPU
             // check would then fail.
             base.Update(gameTime);
             // Fraction of the turn done, 0 to 1. For example, 0.25 s of 0.5 s gives 0.5.
-            var gUpdate = (float)(elapsed.TotalSeconds / Duration.TotalSeconds);
-            _player.Rotation = Quaternion.Lerp(_rotationA, _rotationB, gUpdate);
+            var progress = (float)(elapsed.TotalSeconds / Duration.TotalSeconds);
+            _player.Rotation = Quaternion.Lerp(_rotationA, _rotationB, progress);
             if (Completed)
             {
                 // The logical orientation changes only at the end, so other ops see the old facing

@@ -47,8 +47,8 @@ namespace GGJ16.CPU
                 }
             }
             base.Update(gameTime);
-            var gUpdate = (float)(elapsed.TotalSeconds / Duration.TotalSeconds);
-            _player.Rotation = Quaternion.Lerp(_rotationA, _rotationB, gUpdate);
+            var progress = (float)(elapsed.TotalSeconds / Duration.TotalSeconds);
+            _player.Rotation = Quaternion.Lerp(_rotationA, _rotationB, progress);
             if (Completed)
             {
                 _player.Orientation = _orientationB;

@@ -168,14 +168,14 @@ namespace GGJ16.Pages.Menus
                 var texture = op.TextureFactory(Game.Content);
                 Vector2 position = GetOpPosition(i);
                 Vector2 frameSize = new Vector2(32, 32);
-                Color ballColor = Color.Green;
+                Color opColor = Color.Green;
                 // While the program runs, the op at the instruction pointer is tinted red to mark
                 // the current step.
                 if (cpu.Running && cpu.IP == i)
-                    ballColor = Color.Red;
+                    opColor = Color.Red;
                 // An origin of 32,32 draws the tile up and to the left of position by its full
                 // size. HitTest applies the same shift.
-                _spriteBatch.Draw(texture, position, null, ballColor, 0.0f, frameSize, 1.0f, SpriteEffects.None, 0.0f);
+                _spriteBatch.Draw(texture, position, null, opColor, 0.0f, frameSize, 1.0f, SpriteEffects.None, 0.0f);
             }
             _spriteBatch.End();
         }
